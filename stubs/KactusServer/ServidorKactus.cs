@@ -54,9 +54,12 @@ namespace KactusServer
             return valor == null ? "null" : valor.ToString();
         }
 
-        private static bool Vacio(object[] datos)
+        private static int Responder(object[] pDataIN, string error, out object[] pDataOUT, out string pStError)
         {
-            return datos == null || datos.Length == 0 || string.IsNullOrEmpty(Convert.ToString(datos[0]));
+            bool vacio = pDataIN == null || pDataIN.Length == 0 || string.IsNullOrEmpty(Convert.ToString(pDataIN[0]));
+            pDataOUT = vacio ? new object[0] : pDataIN;
+            pStError = vacio ? error : "";
+            return vacio ? 1 : 0;
         }
 
         private static void Guardar(string ProviderName, object paquete)
@@ -125,15 +128,7 @@ namespace KactusServer
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
             Registrar("ProgramLogin", (object)pDataIN);
-            if (Vacio(pDataIN))
-            {
-                pDataOUT = new object[0];
-                pStError = "Usuario requerido";
-                return 1;
-            }
-            pDataOUT = pDataIN;
-            pStError = "";
-            return 0;
+            return Responder(pDataIN, "Usuario requerido", out pDataOUT, out pStError);
         }
 
         public int Generic(object[] pDataIN, out object[] pDataOUT)
@@ -174,15 +169,7 @@ namespace KactusServer
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
             Registrar("EjecutarSQL", (object)pDataIN);
-            if (Vacio(pDataIN))
-            {
-                pDataOUT = new object[0];
-                pStError = "Sentencia vacía";
-                return 1;
-            }
-            pDataOUT = pDataIN;
-            pStError = "";
-            return 0;
+            return Responder(pDataIN, "Sentencia vacía", out pDataOUT, out pStError);
         }
     }
 }
