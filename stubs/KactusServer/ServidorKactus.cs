@@ -14,6 +14,8 @@ namespace KactusServer
     {
         public static readonly List<string> Llamadas = new List<string>();
         private static readonly Dictionary<string, object> Paquetes = new Dictionary<string, object>();
+        // How long each call takes after it is done; a test sets it to make a call outlast the client's timeout.
+        public static TimeSpan Demora = TimeSpan.Zero;
 
         public static ServiceHost Abrir(int puerto)
         {
@@ -39,6 +41,7 @@ namespace KactusServer
                 Llamadas.Add(linea);
             }
             Console.WriteLine(linea);
+            System.Threading.Thread.Sleep(Demora);
         }
 
         private static string Texto(object valor)

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using System.Text;
@@ -29,6 +30,7 @@ namespace KNmTraruBD.Tests
 
         public void Dispose()
         {
+            ServidorKactus.Demora = TimeSpan.Zero;
             traru.Dispose();
             host.Abort();
         }
@@ -42,6 +44,13 @@ namespace KNmTraruBD.Tests
         {
             host.Close();
             host = ServidorKactus.Abrir(puerto);
+        }
+
+        private void Demorar()
+        {
+            ServidorKactus.Demora = TimeSpan.FromMilliseconds(800);
+            object com = typeof(KNmTraru).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(traru);
+            ((IContextChannel)com).OperationTimeout = TimeSpan.FromMilliseconds(200);
         }
 
         private static int Llamadas(string linea)
@@ -61,6 +70,10 @@ namespace KNmTraruBD.Tests
             Assert.Equal(new object[] { "ana", "clave" }, (object[])datOut);
             Assert.Equal(1, Login("", out datOut, out error));
             Assert.Equal("Usuario requerido", error);
+
+            PerderSesion();
+            Assert.Equal(1, Login("ana", out datOut, out error));
+            Assert.NotEqual("", error);
         }
 
         [Fact]
@@ -111,6 +124,12 @@ namespace KNmTraruBD.Tests
             Assert.Equal(new object[] { "SELECT 1" }, (object[])datOut);
             Assert.Equal(1, traru.EjecutarSQL(new object[] { "" }, out datOut, out error));
             Assert.Equal("Sentencia vacía", error);
+
+            Login("ana", out datOut, out error);
+            Demorar();
+            COMException e = Assert.Throws<COMException>(() => traru.EjecutarSQL(new object[] { "UPDATE T SET A = A + 1" }, out datOut, out error));
+            Assert.Contains("El tiempo de inactividad ha sido superado", e.Message);
+            Assert.Equal(1, Llamadas("EjecutarSQL([UPDATE T SET A = A + 1])"));
         }
 
         [Fact]
@@ -133,6 +152,14 @@ namespace KNmTraruBD.Tests
             Assert.Equal("fila", traru.AS_RowRequest("prvEscritura", "fila", 1, ref owner));
             Assert.Equal("dato", traru.AS_DataRequest("prvEscritura", new object[] { "dato" }));
             Assert.Equal("owner", traru.AS_GetParams("prvEscritura", ref datosOwner));
+
+            object datOut;
+            string error;
+            Login("ana", out datOut, out error);
+            Demorar();
+            COMException e = Assert.Throws<COMException>(() => traru.AS_ApplyUpdates("prvLento", new byte[] { 4 }, -1, out errores, ref owner));
+            Assert.Contains("El tiempo de inactividad ha sido superado", e.Message);
+            Assert.Equal(1, Llamadas("AS_ApplyUpdates(prvLento, bytes:04, -1, null)"));
         }
 
         [Fact]
@@ -145,9 +172,10 @@ namespace KNmTraruBD.Tests
             traru.AS_ApplyUpdates("prvReconexion", new byte[] { 9 }, -1, out errores, ref owner);
 
             PerderSesion();
+            Assert.Throws<COMException>(() => traru.EjecutarSQL(new object[] { "SELECT 2" }, out datOut, out error));
+            Assert.Equal(2, Llamadas("ProgramLogin([reconexion, clave])"));
             Assert.Equal(0, traru.EjecutarSQL(new object[] { "SELECT 2" }, out datOut, out error));
             Assert.Equal(new object[] { "SELECT 2" }, (object[])datOut);
-            Assert.Equal(2, Llamadas("ProgramLogin([reconexion, clave])"));
 
             PerderSesion();
             Assert.Equal(new byte[] { 9 }, traru.AS_GetRecords("prvReconexion", -1, out registros, 0, "", ref parametros, ref owner));

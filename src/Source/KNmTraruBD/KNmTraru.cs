@@ -62,15 +62,7 @@ namespace KNmTraruBD
             catch (System.TimeoutException E)
             {
                 this.InicializaServer();
-                object utg = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData); 
-                if (utg == null)
-                {
-                    return DBNull.Value;
-                }
-                else
-                {
-                    return utg;
-                }
+                throw new COMException(E.GetType().FullName + this.Message);
             }
             catch (Exception e)
             {
@@ -319,13 +311,13 @@ namespace KNmTraruBD
             {
                 p_data_out = 0;
                 p_txtError = E.Message;
-                return 0;
+                return 1;
             }
             catch (System.TimeoutException E)
             {
                 p_data_out = 0;
                 p_txtError = E.Message;
-                return 0;
+                return 1;
             }
             catch (Exception e)
             {
@@ -523,11 +515,7 @@ namespace KNmTraruBD
             catch (System.TimeoutException E)
             {
                 this.InicializaServer();
-                object[] dataIn = (object[])pDataIN;
-                object[] datOut;
-                int response = com.EjecutarSQL(dataIn, out datOut, out pStError);
-                pDataOUT = datOut;
-                return response;
+                throw new COMException(E.GetType().FullName + "  " + this.Message);
             }
             catch (Exception e)
             {
