@@ -47,15 +47,15 @@ namespace KNmTraruBD
             catch (System.ServiceModel.CommunicationException Ex)
             {
                 this.InicializaServer();
-                object utg = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                response = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
-                if (utg == null)
+                if (response == null)
                 {
                     return DBNull.Value;
                 }
                 else
                 {
-                    return utg;
+                    return response;
                 }
             }
 
@@ -92,9 +92,9 @@ namespace KNmTraruBD
             }
             try
             {
-                object utg = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref dataIn, ref OwnerData);
+                object response = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref dataIn, ref OwnerData);
                 Params = "";
-                return utg;
+                return response;
             }
             catch (System.ServiceModel.FaultException F)
             {
@@ -103,16 +103,16 @@ namespace KNmTraruBD
             catch (System.ServiceModel.CommunicationException Ex)
             {
                 this.InicializaServer();
-                object utg = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref dataIn, ref OwnerData);
+                object response = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref dataIn, ref OwnerData);
                 Params = "";
-                return utg;
+                return response;
             }
             catch (System.TimeoutException E)
             {
                 this.InicializaServer();
-                object utg = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref dataIn, ref OwnerData);
+                object response = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref dataIn, ref OwnerData);
                 Params = "";
-                return utg;
+                return response;
             }
             catch (Exception e)
             {
