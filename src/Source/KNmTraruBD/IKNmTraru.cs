@@ -7,7 +7,7 @@ namespace KNmTraruBD
     [Guid("0A259F2C-0ADF-4BA9-A77E-187B80B82219")]
     public interface IKNmTraru
     {
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String servidor, String puerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out String p_txtError);
 
         int Generic(object pDataIN, out object pDataOUT);
