@@ -285,7 +285,7 @@ namespace KNmTraruBD
                 }
                 else
                 {
-                    ((ICommunicationObject)(IClientChannel)com).Close();
+                    con.Close();
                 }
             }
         }
@@ -443,8 +443,7 @@ namespace KNmTraruBD
             try
             {
                 object[] dataIn = (object[])pDataIN;
-                int response = com.GenerarRMT(dataIn);
-                return response;
+                return com.GenerarRMT(dataIn);
             }
             catch (System.ServiceModel.FaultException F)
             {
